@@ -216,7 +216,7 @@ namespace CherwellServer
                 fieldId = FullId(bo, f),
                 name = f.Name,
                 displayName = f.DisplayName,
-                value = record != null && record.Values.TryGetValue(f.Name, out var value) ? value : string.Empty,
+                value = f.Name == "RecID" ? record?.RecId ?? string.Empty : record != null && record.Values.TryGetValue(f.Name, out var value) ? value : string.Empty,
                 dirty = false
             }).ToList();
         }
@@ -332,18 +332,23 @@ namespace CherwellServer
             }
         }
 
-        // Text filter values come with single quotes doubled; for contains and startswith, [[], [%]
-        // and [_] stand for the plain characters.
+        // Text filter values come with single quotes doubled, and a lone quote is refused. Contains and
+        // startswith match as SQL LIKE does: % and _ are wildcards, and [[], [%] and [_] stand for the
+        // plain characters.
         private static Func<RecordData, bool> Matches(BusinessObjectData bo, FilterItem filter)
         {
             var field = FindField(bo, filter.FieldId);
-            var value = filter.Value;
-            var like = filter.Operator == "contains" || filter.Operator == "startswith";
-            if (field.Type == "Text" && value != null)
+            var value = filter.Value ?? string.Empty;
+            if (field.Type == "Text")
             {
+                if (value.Replace("''", string.Empty).Contains('\''))
+                {
+                    throw new CherwellError(400, $"Invalid filter value: {value}.");
+                }
                 value = value.Replace("''", "'");
-                value = like ? Regex.Replace(value, @"\[([\[%_])\]", "$1") : value;
             }
+            var like = Regex.Replace(value, @"\[([\[%_])\]|%|_|[^\[%_]+|\[", m =>
+                m.Groups[1].Success ? Regex.Escape(m.Groups[1].Value) : m.Value == "%" ? ".*" : m.Value == "_" ? "." : Regex.Escape(m.Value));
             string Stored(RecordData r) => r.Values.GetValueOrDefault(field.Name) ?? string.Empty;
 
             switch (filter.Operator)
@@ -355,9 +360,9 @@ namespace CherwellServer
                 case "lt":
                     return r => Compare(field, Stored(r), value) < 0;
                 case "contains":
-                    return r => Stored(r).Contains(value ?? string.Empty, StringComparison.OrdinalIgnoreCase);
+                    return r => Regex.IsMatch(Stored(r), like, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 case "startswith":
-                    return r => Stored(r).StartsWith(value ?? string.Empty, StringComparison.OrdinalIgnoreCase);
+                    return r => Regex.IsMatch(Stored(r), "^" + like, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 default:
                     throw new CherwellError(400, $"Unsupported filter operator: {filter.Operator}.");
             }
