@@ -1,5 +1,6 @@
 using IO.Swagger.Model;
 using System;
+using System.Linq;
 
 namespace Evmeto.Cherwell.Library.Data
 {
@@ -26,5 +27,7 @@ namespace Evmeto.Cherwell.Library.Data
         public string DisplayName => _summary.DisplayName;
 
         public string Name => _summary.Name;
+
+        public bool IsGroupLeader => _summary.GroupSummaries?.Any() == true;
     }
 }

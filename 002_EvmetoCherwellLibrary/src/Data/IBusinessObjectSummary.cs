@@ -19,5 +19,10 @@ namespace Evmeto.Cherwell.Library.Data
         /// Gets the name of the Object
         /// </summary>
         string Name { get; }
+
+        /// <summary>
+        /// Gets whether the Business Object is a group leader, which has member objects
+        /// </summary>
+        bool IsGroupLeader { get; }
     }
 }
