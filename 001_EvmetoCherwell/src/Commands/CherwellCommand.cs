@@ -6,7 +6,6 @@ using System.Linq;
 using System.Management.Automation;
 using library.Evmeto.Cherwell.Domain;
 using library.Evmeto.Cherwell.Library.Data;
-using library.Evmeto.Cherwell.Library.Data.Fields;
 using library.Evmeto.Cherwell.Library.Domain;
 using Evmeto.Management.Common.Licensing.Validator;
 using Evmeto.IntegrationModule.Common;

@@ -4,8 +4,8 @@ using Evmeto.IntegrationModule.Common;
 using System;
 using System.Management.Automation;
 using library.Evmeto.Cherwell.Library.Data;
-using library.Evmeto.Cherwell.Library.Data.Fields;
 using library.Evmeto.Cherwell.Domain;
+using FilterInfo = library::Evmeto.Cherwell.Library.Data.FilterInfo;
 
 namespace Evmeto.Cherwell.Commands
 {

@@ -6,6 +6,7 @@ using Evmeto.Cherwell.Library.Domain;
 using Evmeto.Cherwell.Library.Data;
 using Evmeto.IntegrationModule.Common.Extensions;
 using Evmeto.Cherwell.Library;
+using FilterInfo = Evmeto.Cherwell.Library.Data.FilterInfo;
 
 namespace Evmeto.Cherwell.Commands
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using library.Evmeto.Cherwell.Domain;
 using library.Evmeto.Cherwell.Library.Data;
-using library.Evmeto.Cherwell.Library.Data.Fields;
 using Evmeto.IntegrationModule.Common;
 using Evmeto.IntegrationModule.Common.Extensions;
 using Evmeto.IntegrationModule.Discovery;
