@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Evmeto.IntegrationModule.Common.Extensions
 {
-    public static class StringExtensions
+    public static class CommonExtensions
     {
         public static bool IsNullOrEmpty(this string value)
         {

@@ -84,8 +84,7 @@ namespace Evmeto.Cherwell.Tests
             Assert.Equal("True", record.GetFieldValueRaw("Done"));
             Assert.Equal("1.5", record.GetFieldValueRaw("Effort"));
 
-            var command = new RemoveRecordCommand { Connection = Harness.Connection(), RecordType = "Task", RecordId = new[] { id } };
-            client.DeleteRecord(command.RecordType, command.RecordId[0]);
+            client.DeleteRecord("Task", id);
             Assert.Throws<RuntimeException>(() => client.GetRecord("Task", id));
 
             connection.TargetVersion = "9.3";
