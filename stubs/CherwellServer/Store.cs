@@ -100,6 +100,7 @@ namespace CherwellServer
             lock (this)
             {
                 string user = form["username"];
+                var holder = form["client_id"] + "|" + user;
                 if (form["grant_type"] == "password")
                 {
                     if (form["client_id"] != ClientKey)
@@ -113,7 +114,7 @@ namespace CherwellServer
                 }
                 else if (form["grant_type"] == "refresh_token")
                 {
-                    if (!_refreshTokens.Remove(form["refresh_token"].ToString(), out var owner) || owner != form["client_id"] + "|" + user)
+                    if (!_refreshTokens.Remove(form["refresh_token"].ToString(), out var owner) || owner != holder)
                     {
                         throw new CherwellError(400, "Invalid refresh token.", new { error = "invalid_grant", error_description = "The refresh token is invalid or was already used." });
                     }
@@ -126,7 +127,7 @@ namespace CherwellServer
                 var access = NewId();
                 var refresh = NewId();
                 _accessTokens[access] = DateTime.UtcNow.AddSeconds(TokenSeconds);
-                _refreshTokens[refresh] = form["client_id"] + "|" + user;
+                _refreshTokens[refresh] = holder;
                 return new { access_token = access, token_type = "bearer", expires_in = TokenSeconds, refresh_token = refresh };
             }
         }
