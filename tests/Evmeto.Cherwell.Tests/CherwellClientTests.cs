@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
+using System.Net;
+using System.Reflection;
 using System.Text;
 using Evmeto.Cherwell.Library.Data;
 using Evmeto.Cherwell.Library.Domain;
+using IO.Swagger.Model;
 using Xunit;
 using FilterInfo = Evmeto.Cherwell.Library.Data.FilterInfo;
 
@@ -28,10 +31,58 @@ namespace Evmeto.Cherwell.Tests
 
             Assert.NotEmpty(new CherwellClient(StandInServer.Connection("Reader", "Reader1!")).GetObjectSummaries());
 
-            // The cached token is refreshed without the password, so a login would have failed here.
+            // The cached token is reused without the password, so a login would have failed here.
             var later = new CherwellClient(StandInServer.Connection("Reader", "wrong"));
             Assert.NotEmpty(later.GetObjectSummaries());
             Assert.NotEmpty(later.GetFieldDefinitionItems("Incident"));
+        }
+
+        /// <summary>
+        /// Counts the manager's logins and refreshes and answers each with a token of the given lifetime.
+        /// </summary>
+        public class TokenSource : DispatchProxy
+        {
+            public int ExpiresIn;
+            public List<string> Calls { get; } = new List<string>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                Calls.Add(method.Name);
+                return new CherwellToken(new TrebuchetWebApiDataContractsSecurityTokenResponse { AccessToken = method.Name + Calls.Count, RefreshToken = "r", ExpiresIn = ExpiresIn });
+            }
+        }
+
+        [Fact]
+        public void ValidTokensAreReusedAndExpiredOnesRefreshed()
+        {
+            foreach (var expiresIn in new[] { 1200, 30 })
+            {
+                var client = DispatchProxy.Create<ICherwellClient, TokenSource>();
+                var source = (TokenSource)(object)client;
+                source.ExpiresIn = expiresIn;
+                var manager = new CherwellTokenManager(client);
+                var connection = new ConnectionProperties { Username = Guid.NewGuid().ToString(), ClientKey = "key" };
+
+                manager.GetAccessToken(connection);
+                manager.GetAccessToken(connection);
+                // Within a minute of its end a token counts as expired.
+                Assert.Equal(expiresIn > 60 ? new[] { "Login" } : new[] { "Login", "RefreshToken" }, source.Calls);
+            }
+        }
+
+        [Fact]
+        public void ProxyAndCertificateSettingsStayWithTheClient()
+        {
+            // The unknown host is reached only through the proxy, which is the stand-in itself.
+            var connection = StandInServer.Connection();
+            connection.WebServiceUrl = "http://cherwell.invalid/";
+            connection.ProxyServerUrl = StandInServer.Url;
+            Assert.NotEmpty(new CherwellClient(connection).GetFieldDefinitionItems("Incident"));
+
+            new CherwellClient(new ConnectionProperties { WebServiceUrl = "https://cherwell.invalid/", SkipCertificateCheck = true });
+#pragma warning disable SYSLIB0014
+            Assert.Null(ServicePointManager.ServerCertificateValidationCallback);
+#pragma warning restore SYSLIB0014
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Management.Automation;
 using System.Text;
@@ -83,6 +84,17 @@ namespace Evmeto.Cherwell.Tests
             Assert.Equal(due, DateTime.Parse(record.GetFieldValueRaw("DueDate")));
             Assert.Equal("True", record.GetFieldValueRaw("Done"));
             Assert.Equal("1.5", record.GetFieldValueRaw("Effort"));
+            var effort = client.GetFieldDefinitionItems("Task").Single(f => f.Name == "Effort");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, record.GetFieldValue(effort.DisplayName, effort));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             client.DeleteRecord("Task", id);
             Assert.Throws<RuntimeException>(() => client.GetRecord("Task", id));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using IO.Swagger.Model;
 
@@ -79,9 +80,9 @@ namespace Evmeto.Cherwell.Library.Data
         /// </summary>
         private static DateTime? GetDateTimeValue(string strValue)
         {
-            // Parsing follows the current thread culture, so the same server text can give
-            // different dates on different machines.
-            return !string.IsNullOrEmpty(strValue) && DateTime.TryParse(strValue, out var outvalue)
+            // Parsing uses the invariant culture, as values are written, so the same server text
+            // gives the same date on every machine.
+            return !string.IsNullOrEmpty(strValue) && DateTime.TryParse(strValue, CultureInfo.InvariantCulture, DateTimeStyles.None, out var outvalue)
                 ? outvalue
                 : (DateTime?)null;
         }
@@ -91,9 +92,8 @@ namespace Evmeto.Cherwell.Library.Data
         /// </summary>
         private static double? GetDoubleValue(string strValue)
         {
-            // The current culture also sets the separators: under a culture where '.' separates
-            // thousands, "1.5" parses as 15.
-            return !string.IsNullOrEmpty(strValue) && double.TryParse(strValue, out var outvalue)
+            // The invariant culture sets the separators, so "1.5" is one and a half on every machine.
+            return !string.IsNullOrEmpty(strValue) && double.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var outvalue)
                 ? outvalue
                 : (double?)null;
         }

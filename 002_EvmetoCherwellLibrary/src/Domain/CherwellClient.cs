@@ -59,7 +59,7 @@ namespace Evmeto.Cherwell.Library.Domain
 
 			if (Connection.SkipCertificateCheck)
 			{
-				ServicePointManager.ServerCertificateValidationCallback = delegate (object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+				_configuration.ApiClient.RestClient.RemoteCertificateValidationCallback = delegate (object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
 				{
 					return true;
 				};
@@ -559,6 +559,8 @@ namespace Evmeto.Cherwell.Library.Domain
 		private BusinessObjectApi CreateBusinessObjectApi(string accessToken)
 		{
 			var api = new BusinessObjectApi(Connection.WebServiceUrl);
+			api.Configuration.ApiClient.RestClient.Proxy = _configuration.ApiClient.RestClient.Proxy;
+			api.Configuration.ApiClient.RestClient.RemoteCertificateValidationCallback = _configuration.ApiClient.RestClient.RemoteCertificateValidationCallback;
 			api.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
 
 			return api;
@@ -570,6 +572,8 @@ namespace Evmeto.Cherwell.Library.Domain
 		private SearchesApi CreateSearchApi(string accessToken)
 		{
 			var api = new SearchesApi(Connection.WebServiceUrl);
+			api.Configuration.ApiClient.RestClient.Proxy = _configuration.ApiClient.RestClient.Proxy;
+			api.Configuration.ApiClient.RestClient.RemoteCertificateValidationCallback = _configuration.ApiClient.RestClient.RemoteCertificateValidationCallback;
 			api.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
 
 			return api;

@@ -22,8 +22,8 @@ namespace Evmeto.Cherwell.Library.Domain
         }
 
         /// <summary>
-        /// It tries a refresh first and only logs in with credentials when no token could be
-        /// refreshed.
+        /// It reuses or refreshes the cached token first and only logs in with credentials when no
+        /// token could be had that way.
         /// </summary>
         public string GetAccessToken(ConnectionProperties connection)
         {
@@ -32,8 +32,9 @@ namespace Evmeto.Cherwell.Library.Domain
         }
 
         /// <summary>
-        /// It returns null when there is no cached token, when the token is expired, or when the
-        /// refresh fails. A failed refresh also evicts the entry, so the next login starts fresh.
+        /// It returns the cached token while it is valid and refreshes it once it has expired. It
+        /// returns null when there is no cached token or when the refresh fails. A failed refresh
+        /// also evicts the entry, so the next login starts fresh.
         /// </summary>
         private ICherwellToken TryRefreshToken(ConnectionProperties connection)
         {
@@ -41,9 +42,12 @@ namespace Evmeto.Cherwell.Library.Domain
 
             if (TryRetrieveToken(id, out var existingToken))
             {
-                // An expired token is never refreshed; it is left in the cache and later
-                // overwritten by the login.
                 if (existingToken != null && !existingToken.IsExpired)
+                {
+                    return existingToken;
+                }
+
+                if (existingToken != null)
                 {
                     try
                     {
