@@ -374,8 +374,9 @@ namespace CherwellServer
             lock (this)
             {
                 var bo = Find(request.BusObId);
-                var filters = (request.Filters ?? new List<FilterItem>()).Select(f => Matches(bo, f)).ToList();
-                IEnumerable<RecordData> records = bo.Records.Where(r => filters.All(match => match(r)));
+                // Filters on the same field are ORed, filters on different fields ANDed.
+                var filters = (request.Filters ?? new List<FilterItem>()).GroupBy(f => f.FieldId).Select(g => g.Select(f => Matches(bo, f)).ToList()).ToList();
+                IEnumerable<RecordData> records = bo.Records.Where(r => filters.All(field => field.Any(match => match(r))));
 
                 foreach (var sort in Enumerable.Reverse(request.Sorting ?? new List<SortItem>()))
                 {

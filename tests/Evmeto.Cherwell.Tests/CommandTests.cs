@@ -62,6 +62,7 @@ namespace Evmeto.Cherwell.Tests
             Assert.Equal(new[] { "1001" }, Ids(GetByFilter(Harness.Filters("CustomerDisplayName", "EqualTo", "O'Brien"))));
             Assert.Equal(new[] { "1002" }, Ids(GetByFilter(Harness.Filters("ShortDescription", "Contains", "a_b%"))));
             Assert.Equal(new[] { "1002", "1003" }, Ids(GetByFilter(Harness.Filters("CreatedDateTime", "GreaterThan", new DateTime(2026, 12, 2), "Priority", "LessThan", 5), "Priority", true)));
+            Assert.Equal(new[] { "1001", "1003" }, Ids(GetByFilter(Harness.Filters("Priority", "GreaterThanOrEqual", 2), "Priority", true)));
 
             var definitions = new CherwellClient(StandInServer.Connection()).GetFieldDefinitionItems("Incident").ToList();
             Assert.Throws<NotSupportedException>(() => CherwellFilterBuilder.BuildCherwellFilters(Harness.Filters("Status", "NotEqualTo", "New"), definitions));

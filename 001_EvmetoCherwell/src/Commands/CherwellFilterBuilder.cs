@@ -31,6 +31,13 @@ namespace Evmeto.Cherwell.Commands
                 var filter = new FilterInfo(fieldDef.FieldId, cherwellFilterOp, value);
 
                 cherwellFilters.Add(filter);
+
+                // Cherwell ORs filters on the same field, so an Eq filter beside Gt or Lt makes the
+                // comparison inclusive.
+                if (fd.Operator == FilterOperator.GreaterThanOrEqual || fd.Operator == FilterOperator.LessThanOrEqual)
+                {
+                    cherwellFilters.Add(new FilterInfo(fieldDef.FieldId, FilterInfo.Operator.Eq, value));
+                }
             }
             return cherwellFilters;
         }
@@ -41,8 +48,8 @@ namespace Evmeto.Cherwell.Commands
             {
                 case FilterOperator.Equals:
                     return FilterInfo.Operator.Eq;
-                // Inclusive and exclusive comparisons map to the same operator, so
-                // GreaterThanOrEqual behaves like Gt and LessThanOrEqual like Lt.
+                // Inclusive and exclusive comparisons map to the same operator; for
+                // GreaterThanOrEqual and LessThanOrEqual BuildCherwellFilters adds an Eq filter.
                 case FilterOperator.GreaterThan:
                 case FilterOperator.GreaterThanOrEqual:
                     return FilterInfo.Operator.Gt;
