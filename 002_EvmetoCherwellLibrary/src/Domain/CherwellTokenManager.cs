@@ -40,25 +40,22 @@ namespace Evmeto.Cherwell.Library.Domain
         {
             var id = new ConnectionId(connection);
 
-            if (TryRetrieveToken(id, out var existingToken))
+            if (TryRetrieveToken(id, out var existingToken) && existingToken != null)
             {
-                if (existingToken != null && !existingToken.IsExpired)
+                if (!existingToken.IsExpired)
                 {
                     return existingToken;
                 }
 
-                if (existingToken != null)
+                try
                 {
-                    try
-                    {
-                        var refreshedToken = _client.RefreshToken(connection, existingToken.RefreshToken);
-                        SaveToken(id, refreshedToken);
-                        return refreshedToken;
-                    }
-                    catch (ApiException)
-                    {
-                        RemoveToken(id);
-                    }
+                    var refreshedToken = _client.RefreshToken(connection, existingToken.RefreshToken);
+                    SaveToken(id, refreshedToken);
+                    return refreshedToken;
+                }
+                catch (ApiException)
+                {
+                    RemoveToken(id);
                 }
             }
 
