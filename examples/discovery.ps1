@@ -3,7 +3,7 @@
 # prints the command line that its finalizer writes. Start the stand-in first (see README.md).
 param([string]$WebServiceUrl = 'http://127.0.0.1:5080/')
 
-$bin = Join-Path $PSScriptRoot '../001_EvmetoCherwell/bin/Debug/net10.0'
+$bin = Join-Path $PSScriptRoot '../Evmeto.Cherwell/bin/Debug/net10.0'
 Import-Module (Join-Path $bin 'Evmeto.Cherwell.dll')
 Add-Type -Path (Join-Path $bin 'Evmeto.Cherwell.Library.dll'), (Join-Path $bin 'Evmeto.IntegrationModule.Discovery.dll')
 
