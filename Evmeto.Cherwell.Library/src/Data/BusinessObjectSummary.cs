@@ -5,21 +5,20 @@ using System.Linq;
 namespace Evmeto.Cherwell.Library.Data
 {
     /// <summary>
-    /// A read-only wrapper over the summary contract; the constructor parameter name does not match
-    /// the type it takes.
+    /// A read-only wrapper over the summary contract.
     /// </summary>
     public class BusinessObjectSummary: IBusinessObjectSummary
     {
         private readonly TrebuchetWebApiDataContractsBusinessObjectSummary _summary;
 
-        public BusinessObjectSummary(TrebuchetWebApiDataContractsBusinessObjectSummary fieldDefinition)
+        public BusinessObjectSummary(TrebuchetWebApiDataContractsBusinessObjectSummary summary)
         {
-            if (fieldDefinition == null)
+            if (summary == null)
             {
-                throw new ArgumentNullException(nameof(fieldDefinition));
+                throw new ArgumentNullException(nameof(summary));
             }
 
-            _summary = fieldDefinition;
+            _summary = summary;
         }
 
         public string BusObId => _summary.BusObId;

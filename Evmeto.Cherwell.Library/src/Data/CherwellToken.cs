@@ -14,10 +14,10 @@ namespace Evmeto.Cherwell.Library.Data
         {
             _tokenResponse = tokenResponse ?? throw new ArgumentNullException(nameof(tokenResponse));
 
-            InitializeExpirtyTime(tokenResponse);
+            InitializeExpiryTime(tokenResponse);
         }
 
-        private void InitializeExpirtyTime(TrebuchetWebApiDataContractsSecurityTokenResponse tokenResponse)
+        private void InitializeExpiryTime(TrebuchetWebApiDataContractsSecurityTokenResponse tokenResponse)
         {
             // Without ExpiresIn no expiry time is stored, so IsExpired always reports false.
             if (tokenResponse.ExpiresIn == null)

@@ -30,12 +30,12 @@ namespace Evmeto.Cherwell.Discovery
             // Nothing is designed until a record type is chosen.
             if (recordType.IsNullOrEmpty()) return;
 
-            DesignParametrs(context, recordType);
+            DesignParameters(context, recordType);
 
             context.AddOutputType(typeof(string));
         }
 
-        private void DesignParametrs(IDesignContext context, string recordType)
+        private void DesignParameters(IDesignContext context, string recordType)
         {
             context.AddParameter("Connection")
                 .WithDataType(typeof(Hashtable))
