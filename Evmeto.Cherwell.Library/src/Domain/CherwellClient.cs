@@ -243,12 +243,12 @@ namespace Evmeto.Cherwell.Library.Domain
 		{
 			if (getRecordData.Limit == null || getRecordData.Limit == 0)
 			{
-				getRecordData.Limit = 1000;
+				getRecordData.Limit = GetRecordData.MaxLimit;
 			}
 
-			if (getRecordData.Limit > 1000)
+			if (getRecordData.Limit > GetRecordData.MaxLimit)
 			{
-				throw new ApplicationException(string.Format("Specified record limit must be under {0} records.", 1000));
+				throw new ApplicationException(string.Format("Specified record limit must be under {0} records.", GetRecordData.MaxLimit));
 			}
 
 			getRecordData.PageSize = getRecordData.Limit.Value;

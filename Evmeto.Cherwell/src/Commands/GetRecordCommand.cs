@@ -48,7 +48,7 @@ namespace Evmeto.Cherwell.Commands
         /// default in effect.
         /// </summary>
         [Parameter(ParameterSetName = "ByFilter", Mandatory = false)]
-        public int Limit { get; set; } = 1000;
+        public int Limit { get; set; } = GetRecordData.MaxLimit;
 
         protected override void ProcessRecord()
         {
@@ -102,11 +102,11 @@ namespace Evmeto.Cherwell.Commands
         {
             // An omitted Ascending switch means descending order.
             var sortDirection = Ascending == false ? SortInfo.SortDirection.Descending : SortInfo.SortDirection.Ascending;
-            var fieldName = GetFieldId(fieldDefinitions, OrderBy);
+            var fieldId = GetFieldId(fieldDefinitions, OrderBy);
 
             return new List<SortInfo>
             {
-                new SortInfo(fieldName, sortDirection)
+                new SortInfo(fieldId, sortDirection)
             };
         }
 
